@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+
+using UnityEngine;
 
 namespace DalraVo.TransportLayer
 {
@@ -242,5 +245,68 @@ namespace DalraVo.TransportLayer
         /// only available if the user taps on one of the action buttons, otherwise its null.
         /// </summary>
         public string actionID;
+    }
+    /// <summary>
+    /// Notification permission status of the device.
+    /// </summary>
+    public enum CGOSNotificationPermission
+    {
+        NotDetermined,
+        Denied,
+        Authorized
+    }
+
+    /// <summary>
+    /// Push notifications through OneSignal.
+    /// </summary>
+    public class NotificationManager
+    {
+        #region Variables
+        private bool isInitialized = false;
+        #endregion
+
+        #region Initialization
+        public event Action OnInitialized;
+        /// <summary>
+        /// Repeat calls only log, and OnInitialized fires only on the first call.
+        /// </summary>
+        public void Initialize(NotificationManagerConfig notificationManagerConfig)
+        {
+            if (!isInitialized)
+            {
+                OneSignal.StartInit(notificationManagerConfig.appId, notificationManagerConfig.projectNumber).EndInit();
+                isInitialized = true;
+
+                if (OnInitialized != null)
+                {
+                    OnInitialized();
+                }
+            }
+            else
+            {
+                Debug.Log("SDK initialized already.");
+            }
+        }
+
+        public bool IsInitialized()
+        {
+            return isInitialized;
+        }
+        #endregion
+
+        #region Privacy Consent
+        /// <summary>
+        /// Holds notifications back until UserDidProvideConsent(true) when required.
+        /// </summary>
+        public void SetRequiresUserPrivacyConsent(bool required)
+        {
+            OneSignal.SetRequiresUserPrivacyConsent(required);
+        }
+
+        public void UserDidProvideConsent(bool consent)
+        {
+            OneSignal.UserDidProvideConsent(consent);
+        }
+        #endregion
     }
 }

@@ -86,6 +86,7 @@ namespace DalraVo.TransportLayer
             if (paused)
             {
                 pauseTime = System.DateTime.Now;
+                started = true;
             }
             else if (started)
             {

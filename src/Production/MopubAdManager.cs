@@ -166,8 +166,8 @@ namespace DalraVo.TransportLayer.Production
             {
                 // Appends "_Mopub" to every event name, e.g. "AD_INT_REQ_FILLED" is sent as
                 // "AD_INT_REQ_FILLED_Mopub".
-                AnalyticManager.SendEvent(string.Format("{0}_{1}", eventName, "Mopub"),
-                toPlatforms: new AnalyticPlatform[] { 
+                TransportLayer.AnalyticManager.SendEvent(string.Format("{0}_{1}", eventName, "Mopub"),
+                new AnalyticPlatform[] { 
                     AnalyticPlatform.GameAnalytics,
                     AnalyticPlatform.Firebase,
                     AnalyticPlatform.Facebook

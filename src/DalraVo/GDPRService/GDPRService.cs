@@ -603,6 +603,7 @@ namespace DalraVo.GDPRService
 
         void OpenSettings()
         {
+            OnUpdateDone -= OpenSettings;
             if (OnAnalyticsEvent != null) OnAnalyticsEvent(Event_DialogSettings);
 
             settingsDialog.SetTitle("Example Studio");

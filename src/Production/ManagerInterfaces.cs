@@ -1,0 +1,18 @@
+namespace DalraVo.TransportLayer.Production
+{
+    public interface IMoPubAdManager
+    {
+    }
+
+    public interface IUnityAdsManager
+    {
+    }
+
+    public interface IAnalyticManager
+    {
+    }
+
+    public interface IAppTrackingManager
+    {
+    }
+}

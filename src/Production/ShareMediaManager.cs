@@ -1,0 +1,6 @@
+namespace DalraVo.TransportLayer.Production
+{
+    public class ShareMediaManager
+    {
+    }
+}
