@@ -188,6 +188,8 @@ namespace DalraVo.GDPRService
         void Reset()
         {
             StopAllCoroutines();
+            OnUserCompliancyChanged -= CompliancyChanged;
+            OnUpdateDone -= ShowDialogsIfNeeded;
 
             if (dialog != null) dialog.Hide();
             if (smallDialog != null) smallDialog.Hide();
