@@ -34,13 +34,19 @@ namespace TransportLayerTests
 
         public Player()
         {
-            Console.SetOut(output);
+            Console.SetOut(TextWriter.Synchronized(output));
         }
 
         /// <summary>What the project and the stand-ins printed so far.</summary>
         public string Output
         {
             get { return output.ToString(); }
+        }
+
+        /// <summary>How often the text was printed.</summary>
+        public int Count(string text)
+        {
+            return (Output.Length - Output.Replace(text, string.Empty).Length) / text.Length;
         }
 
         public Player WithoutAdvertisingId()

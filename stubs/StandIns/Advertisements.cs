@@ -1,5 +1,5 @@
 // Stand-in for the Unity Ads SDK: prints each call; every initialized placement is ready and
-// every show finishes.
+// every show ends with Advertisement.result, Finished unless a test sets another.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -18,6 +18,8 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
+        public static ShowResult result = ShowResult.Finished;
+
         public static bool isInitialized { get; private set; }
 
         public static void Initialize(string gameId)
@@ -34,7 +36,7 @@ namespace UnityEngine.Advertisements
         public static void Show(string placementId, ShowOptions showOptions)
         {
             Console.WriteLine("UnityAds: Show " + placementId);
-            showOptions.resultCallback(ShowResult.Finished);
+            showOptions.resultCallback(result);
         }
     }
 }
