@@ -88,9 +88,7 @@ namespace TransportLayerTests
         {
             using (Player player = new Player().WithServer(compliant: true).Start())
             {
-                player.Press("Accept");
-                player.Press("Accept");
-                player.Until(() => player.Server.Records.Count == 1);
+                player.AcceptTermsAndConsent();
 
                 player.Server.Terms = "Server terms v2";
                 player.Start();
@@ -117,9 +115,7 @@ namespace TransportLayerTests
             GDPRService.Callback onDelete = delegate () { deleteRequests++; };
             using (Player player = new Player().WithServer(compliant: true).Start())
             {
-                player.Press("Accept");
-                player.Press("Accept");
-                player.Until(() => player.Server.Records.Count == 1);
+                player.AcceptTermsAndConsent();
                 GDPRService.OnDeleteRequest += onDelete;
 
                 GDPRService.GetInstance().ShowSettings();
@@ -177,9 +173,7 @@ namespace TransportLayerTests
         {
             using (Player player = new Player().WithServer(compliant: true).Start())
             {
-                player.Press("Accept");
-                player.Press("Accept");
-                player.Until(() => player.Server.Records.Count == 1);
+                player.AcceptTermsAndConsent();
 
                 GDPRService.GetInstance().ShowSettings();
                 player.Press("X");

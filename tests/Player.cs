@@ -107,6 +107,14 @@ namespace TransportLayerTests
             Until(() => Scene.Tap(label));
         }
 
+        /// <summary>Accepts the terms, then the privacy policy, and waits until the server has the consent.</summary>
+        public void AcceptTermsAndConsent()
+        {
+            Press("Accept");
+            Press("Accept");
+            Until(() => Server.Records.Count == 1);
+        }
+
         public void Dispose()
         {
             Console.SetOut(console);

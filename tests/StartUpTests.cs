@@ -104,8 +104,7 @@ namespace TransportLayerTests
                 Assert.Contains("OneSignal: StartInit example-onesignal-app 100000000001", player.Output);
                 Assert.EndsWith("OneSignal: UserDidProvideConsent False" + Environment.NewLine, player.Output);
 
-                player.Press("Accept");
-                player.Press("Accept");
+                player.AcceptTermsAndConsent();
                 Assert.Contains("OneSignal: UserDidProvideConsent True", player.Output);
             }
         }

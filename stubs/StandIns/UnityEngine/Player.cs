@@ -10,24 +10,18 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        Android,
-        IPhonePlayer
+        Android
     }
 
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
     public enum ScreenOrientation
     {
-        Portrait,
-        PortraitUpsideDown,
-        LandscapeLeft,
-        LandscapeRight,
-        AutoRotation
+        Portrait
     }
 
     public static class Application
