@@ -131,12 +131,13 @@ namespace TransportLayerTests
                 Assert.StartsWith("info ", player.Server.Records[1]);
                 Assert.Contains("player@example.com", player.Server.Records[1]);
 
+                int deleteRequestsBefore = deleteRequests;
                 player.Press("Delete My Data");
                 player.Press("player@example.com");
                 player.Press("Delete");
                 player.Until(() => player.Server.Records.Count == 3);
                 Assert.StartsWith("delete ", player.Server.Records[2]);
-                player.Until(() => deleteRequests == 2);
+                player.Until(() => deleteRequests == deleteRequestsBefore + 1);
 
                 player.Press("Change Consent Status");
                 player.Press("toggle");
