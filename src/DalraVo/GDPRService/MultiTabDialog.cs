@@ -25,15 +25,7 @@ namespace DalraVo.GDPRService
         {
             base.Awake();
             neutralButton.onClick.AddListener(delegate () { Press(neutralListeners); });
-            closeButton.onClick.AddListener(delegate ()
-            {
-                UnityAction[] pressed = closeListeners.ToArray();
-                Hide();
-                foreach (UnityAction listener in pressed)
-                {
-                    listener();
-                }
-            });
+            closeButton.onClick.AddListener(delegate () { Press(closeListeners, true); });
         }
 
         /// <summary>

@@ -99,10 +99,13 @@ namespace DalraVo.GDPRService
             negativeButton.gameObject.SetActive(false);
         }
 
-        protected void Press(List<UnityAction> listeners)
+        /// <summary>
+        /// Hides the dialog when auto hide is on or hide is asked, then runs the listeners it had.
+        /// </summary>
+        protected void Press(List<UnityAction> listeners, bool hide = false)
         {
             UnityAction[] pressed = listeners.ToArray();
-            if (autoHide)
+            if (autoHide || hide)
             {
                 Hide();
             }

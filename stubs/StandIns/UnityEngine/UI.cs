@@ -47,9 +47,9 @@ namespace UnityEngine.UI
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
 
-        internal override Component CloneFor(GameObject owner)
+        internal override Component CloneFor()
         {
-            Button copy = (Button)base.CloneFor(owner);
+            Button copy = (Button)base.CloneFor();
             copy.onClick = new ButtonClickedEvent();
             return copy;
         }
