@@ -67,10 +67,10 @@ namespace DalraVo.TransportLayer
                 LastSessionDate = DateTime.UtcNow.ToString();
             }
 
-            // Increase the day count value as long as it is executed from a different day.
+            // Increase the day count value on the next day; after a skipped day it starts again.
             if (DateTime.UtcNow.Date > Convert.ToDateTime(LastSessionDate).Date)
             {
-                ConsecutiveDayCount++;
+                ConsecutiveDayCount = DateTime.UtcNow.Date == Convert.ToDateTime(LastSessionDate).Date.AddDays(1) ? ConsecutiveDayCount + 1 : 0;
 
                 // Save the last session date.
                 LastSessionDate = DateTime.UtcNow.ToString();

@@ -92,6 +92,10 @@ namespace DalraVo.TransportLayer
             MoPubAdManagerConfig = AndroidMoPubAdManagerConfig;
             UnityAdsManagerConfig = AndroidUnityAdsManagerConfig;
             #endif
+            #if UNITY_IOS
+            MoPubAdManagerConfig = IOSMoPubAdManagerConfig;
+            UnityAdsManagerConfig = IOSUnityAdsManagerConfig;
+            #endif
 
             // Load the settings we stored on the server or on device. If it is missing, it loads default values.
             if (!RemoteSettings.HasKey(RemoteSettingsConfig.remoteSettingsKey) || string.IsNullOrEmpty(RemoteSettings.GetString(RemoteSettingsConfig.remoteSettingsKey)))

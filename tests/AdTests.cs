@@ -145,6 +145,22 @@ namespace TransportLayerTests
         }
 
         [Fact]
+        public void RestartDestroysLoadedBannersAndLetsPendingRequestsStartAgain()
+        {
+            AdManager ads = TransportLayer.AdManager;
+            ads.CreateBanner("banner-unit", AdPosition.BottomCenter);
+            MoPubAndroid.RequestError = "No ads found";
+            ads.RequestRewardedVideo("rewarded-unit");
+            player.Until(() => player.Output.Contains("AD_REW_REQ_NO_FILL_Mopub"));
+
+            ads.Restart();
+            Assert.Contains("MoPub: DestroyBanner banner-unit", player.Output);
+            MoPubAndroid.RequestError = null;
+            ads.RequestRewardedVideo("rewarded-unit");
+            player.Until(() => AdManager.MoPubAdManager.HasRewardedVideo("rewarded-unit"));
+        }
+
+        [Fact]
         public void BannerIsCreatedShownHiddenAndDestroyed()
         {
             AdManager ads = TransportLayer.AdManager;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using DalraVo.TransportLayer;
 using DalraVo.TransportLayer.Production;
@@ -21,7 +22,8 @@ namespace TransportLayerTests
                 analytics.EnableAnalytics();
                 analytics.SendEvent("level_start", AnalyticPlatform.GameAnalytics, AnalyticPlatform.Facebook);
                 analytics.SendEvent("score", 3f);
-                analytics.SendEvent("buy", new Dictionary<string, object> { { "item", "sword" }, { "price", 2.5f } }, 9f);
+                analytics.SendEvent("buy", new Dictionary<string, object> { { "item", "sword" }, { "price", 2.5f }, { "level", 3 } }, 9f);
+                analytics.SendEvent("open", new Dictionary<string, object> { { "count", 2.0 } });
                 StandInHost.Pause(true);
                 StandInHost.Pause(false);
 
@@ -31,6 +33,7 @@ namespace TransportLayerTests
                 Assert.Contains("GameAnalytics: NewDesignEvent score 3", player.Output);
                 Assert.DoesNotContain("Facebook: LogAppEvent score", player.Output);
                 Assert.Contains("Firebase: LogEvent buy item=sword price=2.5 Value=9", player.Output);
+                Assert.Contains("Firebase: LogEvent open " + Environment.NewLine, player.Output);
                 Assert.Contains("Facebook: LogAppEvent buy 9 item=sword price=2.5", player.Output);
                 Assert.DoesNotContain("GameAnalytics: NewDesignEvent buy", player.Output);
                 Assert.Equal(2, player.Count("Facebook: ActivateApp"));

@@ -55,16 +55,63 @@ namespace TransportLayerTests
             }
         }
 
-        [Fact]
-        public void UserOutsideACompliantRegionSeesNoDialogAndIsTracked()
+        [Theory]
+        [InlineData(false, 1000)]
+        [InlineData(true, 1500)]
+        public void UserNotKnownToBeInACompliantRegionSeesNoDialogAndIsTracked(bool compliant, int status)
         {
-            using (Player player = new Player().WithServer(compliant: false).Start())
+            using (Player player = new Player().WithServer(compliant))
             {
+                player.Server.CompliancyStatus = status;
+                player.Start();
                 player.Until(() => TransportLayer.AnalyticManager.IsEnabled());
                 Assert.True(TransportLayer.AppTrackingManager.IsInitialized());
                 StandInHost.Frame(1);
                 Assert.Equal("(no dialog)", Scene.Describe());
                 Assert.Empty(player.Server.Records);
+            }
+        }
+
+        [Fact]
+        public void ConsentLeftUnansweredIsAskedAtTheNextStart()
+        {
+            using (Player player = new Player().WithServer(compliant: true).Start())
+            {
+                player.Press("Accept");
+                player.Until(() => Scene.Describe().Contains("== Privacy Policy =="));
+
+                player.Start();
+                player.Press("Accept");
+                player.Until(() => player.Server.Records.Count == 1);
+                Assert.Contains("\"activities\":\"all\"", player.Server.Records[0]);
+            }
+        }
+
+        [Fact]
+        public void ConsentThatDidNotReachTheServerIsSentAtTheNextStart()
+        {
+            using (Player player = new Player().WithServer(compliant: true).Start())
+            {
+                player.AcceptTermsAndConsent();
+                PlayerPrefs.SetInt("GDPR_PRIVACY_CONSENT_SENT", 0);
+
+                player.Start();
+                player.Until(() => player.Server.Records.Count == 2);
+                Assert.StartsWith("consent ", player.Server.Records[1]);
+            }
+        }
+
+        [Fact]
+        public void GDPRServiceStartsAgainWithoutTransportLayer()
+        {
+            using (Player player = new Player().WithServer(compliant: true).Start())
+            {
+                player.AcceptTermsAndConsent();
+
+                player.Start(configure: layer => UnityEngine.Object.Destroy(layer.gameObject));
+                GDPRService.GetInstance().Initialize();
+                StandInHost.Frame(1);
+                Assert.Equal("(no dialog)", Scene.Describe());
             }
         }
 
@@ -130,14 +177,14 @@ namespace TransportLayerTests
                 player.Until(() => player.Server.Records.Count == 2);
                 Assert.StartsWith("info ", player.Server.Records[1]);
                 Assert.Contains("player@example.com", player.Server.Records[1]);
+                Assert.Equal(0, deleteRequests);
 
-                int deleteRequestsBefore = deleteRequests;
                 player.Press("Delete My Data");
                 player.Press("player@example.com");
                 player.Press("Delete");
                 player.Until(() => player.Server.Records.Count == 3);
                 Assert.StartsWith("delete ", player.Server.Records[2]);
-                player.Until(() => deleteRequests == deleteRequestsBefore + 1);
+                player.Until(() => deleteRequests == 1);
 
                 player.Press("Change Consent Status");
                 player.Press("toggle");

@@ -26,8 +26,8 @@ namespace DalraVo.TransportLayer.Production
         public void SendEvent(string label, Dictionary<string, object> parameters, float value)
         {
             // Only string and float values are accepted, and the type must match exactly. Any
-            // other type, such as int or double, leaves a null slot in the array after the
-            // warning. A null value throws on GetType.
+            // other type, such as int or double, is left out of the event after the warning. A
+            // null value throws on GetType.
             Parameter[] parameterSet = new Parameter[parameters.Count + 1];
             for(int i = 0; i < parameters.Count; i++)
             {
@@ -47,7 +47,7 @@ namespace DalraVo.TransportLayer.Production
                 }
             }
             parameterSet[parameters.Count] = new Parameter("Value", value);
-            FirebaseAnalytics.LogEvent(label, parameterSet); 
+            FirebaseAnalytics.LogEvent(label, parameterSet.Where(p => p != null).ToArray()); 
         }
 
         public void SendEvent(string label, Dictionary<string, object> parameters)
@@ -68,7 +68,7 @@ namespace DalraVo.TransportLayer.Production
                     Debug.LogWarning("Parameter type must be string or float.");
                 }
             }
-            FirebaseAnalytics.LogEvent(label, parameterSet); 
+            FirebaseAnalytics.LogEvent(label, parameterSet.Where(p => p != null).ToArray()); 
         }
         #endregion
 

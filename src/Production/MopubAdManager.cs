@@ -127,8 +127,8 @@ namespace DalraVo.TransportLayer.Production
         }
 
         /// <summary>
-        /// Unlike the other restarts, this leaves requestRoutine set after stopping it, so
-        /// RequestRewardedVideo will not start a new routine for these units.
+        /// Like the other restarts, this clears requestRoutine after stopping it, so
+        /// RequestRewardedVideo can start a new routine for these units.
         /// </summary>
         public void RestartRewardedVideo()
         {
@@ -138,6 +138,7 @@ namespace DalraVo.TransportLayer.Production
                 {
                     container.StopCoroutine(data.Value.requestRoutine);
                 }
+                data.Value.requestRoutine = null;
                 // Any reward, error or close result already recorded for the unit is kept.
                 data.Value.requestStatus = AdRequestStatus.NONE;
             }
@@ -145,7 +146,7 @@ namespace DalraVo.TransportLayer.Production
 
         /// <summary>
         /// DestroyBanner calls the SDK only for units whose status is not already NONE, so the
-        /// order matters: the status is reset to NONE in the call below, after that check has run.
+        /// order matters: the status is reset to NONE only after that call has checked it.
         /// </summary>
         public void RestartBanner()
         {
@@ -155,8 +156,8 @@ namespace DalraVo.TransportLayer.Production
                 {
                     container.StopCoroutine(data.Value.requestRoutine);
                 }
-                data.Value.requestStatus = AdRequestStatus.NONE;
                 DestroyBanner(data.Key);
+                data.Value.requestStatus = AdRequestStatus.NONE;
             }
         }
 

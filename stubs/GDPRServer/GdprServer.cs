@@ -30,6 +30,8 @@ namespace GDPRServer
 
         public int Port { get; private set; }
         public bool Compliant { get; set; }
+        /// <summary>The status the compliancy check answers with; a test may set a failure.</summary>
+        public int CompliancyStatus { get; set; } = Success;
         public string Terms { get; set; }
         public string Privacy { get; set; }
 
@@ -92,7 +94,7 @@ namespace GDPRServer
             string method = request.HttpMethod;
             if (method == "GET" && path == "/v1")
             {
-                Reply(context, 200, new { status = Success, data = new { gdpr_compliant = Compliant } });
+                Reply(context, 200, new { status = CompliancyStatus, data = new { gdpr_compliant = Compliant } });
             }
             else if (method == "GET" && (path == "/v1/privacy" || path == "/v1/terms"))
             {

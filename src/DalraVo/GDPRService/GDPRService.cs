@@ -156,7 +156,7 @@ namespace DalraVo.GDPRService
             if (PlayerPrefs.HasKey(COMPLIANT))
             {
                 Debug.Log(PlayerPrefs.GetInt(COMPLIANT, 0));
-                OnUserCompliancyChanged(IsCompliant());
+                if (OnUserCompliancyChanged != null) OnUserCompliancyChanged(IsCompliant());
                 if (PlayerPrefs.GetInt(COMPLIANT, 0) == 1)
                     ShowDialogsIfNeeded();
 
@@ -169,7 +169,7 @@ namespace DalraVo.GDPRService
                     }
                     else
                     {
-                        OnUserCompliancyChanged(IsCompliant());
+                        if (OnUserCompliancyChanged != null) OnUserCompliancyChanged(IsCompliant());
                         StartCoroutine(CheckNewVersions(true));
                     }
                 }
@@ -188,6 +188,7 @@ namespace DalraVo.GDPRService
         void Reset()
         {
             StopAllCoroutines();
+            sendingConsent = false;
             OnUserCompliancyChanged -= CompliancyChanged;
             OnUpdateDone -= ShowDialogsIfNeeded;
 
@@ -227,6 +228,7 @@ namespace DalraVo.GDPRService
                         if (OnUserCompliancyChanged != null)
                             OnUserCompliancyChanged(IsCompliant());
                     }
+                    else if (OnUserCompliancyChanged != null) OnUserCompliancyChanged(IsCompliant());
                 }
                 catch (Exception ex)
                 {
@@ -371,7 +373,7 @@ namespace DalraVo.GDPRService
 
         void ShowConsentDialog()
         {
-            if (advertisingId.Equals("NA"))
+            if ("NA".Equals(advertisingId))
             {
                 OnConsentGiven();
                 if (OnUserBlockChanged != null)
@@ -623,7 +625,7 @@ namespace DalraVo.GDPRService
             settingsDialog.SetCancelable(false);
             settingsDialog.SetAutoHide(false);
             settingsDialog.ActivateNegativeButton(true);
-            if (advertisingId.Equals("NA") || !IsCompliant())
+            if ("NA".Equals(advertisingId) || !IsCompliant())
                 settingsDialog.ActivateNeutralButton(false);
             settingsDialog.Show();
             Loading = false;
@@ -640,7 +642,7 @@ namespace DalraVo.GDPRService
             dataRequestDialog.SetContent("Please enter your email address below to view your data. We will send your data to this email address as soon as possible.");
             dataRequestDialog.SetCancelable(true);
             dataRequestDialog.ActivateNegativeButton(true);
-            dataRequestDialog.AddOnPositiveListener(delegate () { StartCoroutine(SendInfoRequest(dataRequestDialog.GetData())); if (OnDeleteRequest != null) OnDeleteRequest(); });
+            dataRequestDialog.AddOnPositiveListener(delegate () { StartCoroutine(SendInfoRequest(dataRequestDialog.GetData())); });
             dataRequestDialog.Show();
         }
 

@@ -50,13 +50,15 @@ namespace UnityEngine
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
 
+        /// <summary>Answers on the next frame, as a device does; false when the device has no id.</summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
             if (string.IsNullOrEmpty(advertisingId))
             {
                 return false;
             }
-            delegateMethod(advertisingId, true, string.Empty);
+            string id = advertisingId;
+            StandInHost.nextFrame += delegate () { delegateMethod(id, true, string.Empty); };
             return true;
         }
     }
