@@ -307,7 +307,7 @@ namespace DalraVo.GDPRService
 
             // Request terms check
             request = new UnityWebRequest(TERMS_URL + API_KEY + "&version=" + PlayerPrefs.GetString(TERMS_HASH), UnityWebRequest.kHttpVerbGET);
-            GDPRResponse response1 = null;
+            GDPRResponse termsResponse = null;
             request.downloadHandler = new DownloadHandlerBuffer();
             request.SetRequestHeader("Content-Type", "application/json");
             request.timeout = timeout;
@@ -318,16 +318,16 @@ namespace DalraVo.GDPRService
                 try
                 {
                     Debug.Log(request.downloadHandler.text);
-                    response1 = JsonUtility.FromJson<GDPRResponse>(request.downloadHandler.text);
-                    if (response1.status / 100 % 10 == 0 && response1.data.is_modified)
+                    termsResponse = JsonUtility.FromJson<GDPRResponse>(request.downloadHandler.text);
+                    if (termsResponse.status / 100 % 10 == 0 && termsResponse.data.is_modified)
                     {
                         if (OnAnalyticsEvent != null) OnAnalyticsEvent(Event_Terms_Updated);
                         Debug.Log("Terms updated");
                         PlayerPrefs.SetInt(TERMS_ACCEPTENCE, 0);
                         if (OnTermsAcceptanceChanged != null)
                             OnTermsAcceptanceChanged(false);
-                        PlayerPrefs.SetString(TERMS_HASH, response1.data.hash);
-                        PlayerPrefs.SetString(TERMS_CONTENT, response1.data.content);
+                        PlayerPrefs.SetString(TERMS_HASH, termsResponse.data.hash);
+                        PlayerPrefs.SetString(TERMS_CONTENT, termsResponse.data.content);
                     }
                 }
                 catch (Exception ex)
@@ -471,7 +471,7 @@ namespace DalraVo.GDPRService
 
             byte[] dataBytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(requestData));
             request.uploadHandler = new UploadHandlerRaw(dataBytes);
-            request.downloadHandler = (new DownloadHandlerBuffer());
+            request.downloadHandler = new DownloadHandlerBuffer();
             request.SetRequestHeader("Content-Type", "application/json");
             request.timeout = updateTimeout;
 
@@ -513,7 +513,7 @@ namespace DalraVo.GDPRService
             GDPRRequest requestData = new GDPRRequest(advertisingId, platform, PlayerPrefs.GetString(PRIVACY_HASH, privacyPolicyHash), email, null);
             byte[] dataBytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(requestData));
             request.uploadHandler = new UploadHandlerRaw(dataBytes);
-            request.downloadHandler = (new DownloadHandlerBuffer());
+            request.downloadHandler = new DownloadHandlerBuffer();
             request.SetRequestHeader("Content-Type", "application/json");
             request.timeout = updateTimeout;
 
@@ -556,7 +556,7 @@ namespace DalraVo.GDPRService
             GDPRRequest requestData = new GDPRRequest(advertisingId, platform, PlayerPrefs.GetString(PRIVACY_HASH, privacyPolicyHash), email, null);
             byte[] dataBytes = Encoding.UTF8.GetBytes(JsonUtility.ToJson(requestData));
             request.uploadHandler = new UploadHandlerRaw(dataBytes);
-            request.downloadHandler = (new DownloadHandlerBuffer());
+            request.downloadHandler = new DownloadHandlerBuffer();
             request.SetRequestHeader("Content-Type", "application/json");
             request.timeout = updateTimeout;
 
@@ -672,7 +672,7 @@ namespace DalraVo.GDPRService
             toggleDialog.ActivateToggle(true);
             toggleDialog.SetToggle(IsConsentGiven());
             toggleDialog.ActivateNegativeButton(false);
-            toggleDialog.AddOnPositiveListener(delegate () { SetConsent(toggleDialog.GetToggle()); }); ;
+            toggleDialog.AddOnPositiveListener(delegate () { SetConsent(toggleDialog.GetToggle()); });
             toggleDialog.Show();
         }
 
