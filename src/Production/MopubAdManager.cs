@@ -436,13 +436,13 @@ namespace DalraVo.TransportLayer.Production
         public List<Reward> GetAvailableRewards(string adUnitId)
         {
             List<Reward> rewards = new List<Reward>();
-            MoPubBase.Reward[] btRewards = MoPubAndroid.GetAvailableRewards(adUnitId);
-            foreach (MoPubBase.Reward btReward in btRewards)
+            MoPubBase.Reward[] moPubRewards = MoPubAndroid.GetAvailableRewards(adUnitId);
+            foreach (MoPubBase.Reward moPubReward in moPubRewards)
             {
                 rewards.Add(new Reward
                 {
-                    Amount = btReward.Amount,
-                    Label = btReward.Label
+                    Amount = moPubReward.Amount,
+                    Label = moPubReward.Label
                 });
             }
             return rewards;
