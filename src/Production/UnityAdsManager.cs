@@ -143,7 +143,7 @@ namespace DalraVo.TransportLayer.Production
         {
             try
             {
-                TransportLayer.AnalyticManager.SendEvent($"{eventName}_{"UnityAds"}", new AnalyticPlatform[] {AnalyticPlatform.GameAnalytics, AnalyticPlatform.Firebase, AnalyticPlatform.Facebook});
+                TransportLayer.AnalyticManager.SendEvent($"{eventName}_UnityAds", new AnalyticPlatform[] {AnalyticPlatform.GameAnalytics, AnalyticPlatform.Firebase, AnalyticPlatform.Facebook});
             }
             catch(Exception)
             {
